@@ -2,6 +2,13 @@ using System.Reflection;
 using UnityEngine;
 using RoR2;
 using R2API;
+using System.Security;
+using System.Security.Permissions;
+
+[assembly: SecurityPermission(SecurityAction.RequestMinimum, SkipVerification = true)]
+[assembly: HG.Reflection.SearchableAttribute.OptIn]
+#pragma warning disable 
+//ReSharper disable AssignNullToNotNullAttribute
 
 namespace Tracer
 {
@@ -26,6 +33,7 @@ namespace Tracer
         public static Sprite icon2AltD = null;
         public static Sprite icon3 = null;
         public static Sprite icon3Alt = null;
+        public static Sprite icon4Alt = null;
         public static Sprite icon4 = null;
         public static void PopulateAssets()
         {
@@ -72,6 +80,7 @@ namespace Tracer
         icon2AltD = MainAssetBundle.LoadAsset<Sprite>("Melee_Icon");
         icon3 = MainAssetBundle.LoadAsset<Sprite>("Skill3Icon");
         icon3Alt = MainAssetBundle.LoadAsset<Sprite>("Skill3AltIcon");
+        icon4Alt = MainAssetBundle.LoadAsset<Sprite>("Skill4AltIcon");
         icon4 = MainAssetBundle.LoadAsset<Sprite>("Skill4Icon");
         }
     }

@@ -14,7 +14,6 @@ using UnityEngine.Rendering;
 using UnityEngine.UI;
 using System;
 using BepInEx.Configuration;
-using Tracer.PulsePistols;
 
 namespace Tracer
 {
@@ -45,6 +44,18 @@ namespace Tracer
 
         public static ConfigEntry<float> crosshairSize;
 
+        public static ConfigEntry<bool> performanceMode;
+
+        public static ConfigEntry<bool> potatoMode;
+
+        public static SkillDef detonateSkillDef;
+
+        /// <summary>
+        /// Meant to be raised with the run's time when something reduces it; nothing in this
+        /// version does.
+        /// </summary>
+        public static event Action<float> onTimeReduced;
+
         public static GameObject minePrefab;
 
         public static GameObject minePrefabAlt;
@@ -54,12 +65,15 @@ namespace Tracer
             // the crosshair image. A later change to the config value does not resize the
             // crosshair that was already built.
             crosshairSize = Config.Bind("Crosshair Size", "Size", 40.0f, "Changes the size of the crosshair.");
+            performanceMode = Config.Bind("Performance", "Performance Mode", false, "Recall keeps 12 positions instead of 55.");
+            potatoMode = Config.Bind("Performance", "Potato Mode", false, "Recall's trail keeps empty objects instead of copies of the model.");
 
             // The order of these steps matters. Assets are loaded first because the prefab, skins
             // and icons read from the bundle. RegisterCharacter clones the finished model base, so
             // it must come after CreatePrefab. CreateDoppelganger points its master at
             // characterPrefab, so it must come after that too.
             Assets.PopulateAssets();
+            Achievements.RegisterUnlockables();
             CreatePrefab();
             RegisterStates();
             RegisterCharacter();
@@ -176,7 +190,7 @@ namespace Tracer
             // The body is a networked clone of Commando, so it keeps Commando's component set. The
             // code below only overrides values and adds what is missing.
             characterPrefab = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody"), "TracerBody", true);
-            characterPrefab.AddComponent<RecallController>();
+            characterPrefab.AddComponent<RecallBehaviour>();
             // The projectile start-up hook looks for this component on the bomb's owner.
             characterPrefab.AddComponent<TickingBombController>();
             // Clients with authority over this body drive it themselves.
@@ -1315,6 +1329,10 @@ namespace Tracer
             hurtBoxGroup.mainHurtBox = mainHurtbox;
             hurtBoxGroup.bullseyeCount = 1;
 
+            // Recall's ghost trail copies the finished model and fades its own material.
+            Prefabs.tracerModel = PrefabAPI.InstantiateClone(model, "TracerTrail", false);
+            Prefabs.mat = Prefabs.InstantiateMaterial(Assets.MainAssetBundle.LoadAsset<Material>("Body").GetTexture("_MainTex"));
+
             //footstep handler component
             var footstepHandler = model.AddComponent<FootstepHandler>();
             footstepHandler.baseFootstepString = "Play_player_footstep";
@@ -1419,9 +1437,10 @@ namespace Tracer
             bool wasAdded = default;
             // The entity states must be registered so they can be serialised and sent over the
             // network. The wasAdded results are not checked.
-            ContentAddition.AddEntityState<PulsePistols.PulsePistols>(out wasAdded);
+            ContentAddition.AddEntityState<global::PulsePistols.PulsePistols>(out wasAdded);
             ContentAddition.AddEntityState<PulseBomb>(out wasAdded);
             ContentAddition.AddEntityState<Blink>(out wasAdded);
+            ContentAddition.AddEntityState<Blink2>(out wasAdded);
             ContentAddition.AddEntityState<PartingGift>(out wasAdded);
             ContentAddition.AddEntityState<Recall>(out wasAdded);
             ContentAddition.AddEntityState<Detonate>(out wasAdded);
@@ -1452,7 +1471,7 @@ namespace Tracer
             LanguageAPI.Add("TRACER_PULSEPISTOLS", "Pulse Pistols");
             LanguageAPI.Add("TRACER_PULSEPISTOLS_DESCRIPTION", "Tracer rapid-fires both of her pistols for 30% damage. Damage increases with Attack Speed.");
             SkillDef primary = ScriptableObject.CreateInstance<SkillDef>();
-            primary.activationState = new SerializableEntityStateType(typeof(PulsePistols.PulsePistols));
+            primary.activationState = new SerializableEntityStateType(typeof(global::PulsePistols.PulsePistols));
             // The pistols run on the "Weapon" machine, which the blink utilities also use, so the
             // two compete for it.
             primary.activationStateMachineName = "Weapon";
@@ -1574,9 +1593,29 @@ namespace Tracer
                 viewableNode = new ViewablesCatalog.Node(secondary.skillNameToken, false, null)
             };
 
-            // These strings are registered here, but this file does not use them.
+            // TracerMain puts this skill on the secondary slot while the ticking bomb has a victim.
             LanguageAPI.Add("TRACER_DETONATE", "Detonate");
             LanguageAPI.Add("TRACER_DETONATE_DESCRIPTION", "Detonate the active Ticking Bomb.");
+            detonateSkillDef = ScriptableObject.CreateInstance<SkillDef>();
+            detonateSkillDef.activationState = new SerializableEntityStateType(typeof(Detonate));
+            detonateSkillDef.activationStateMachineName = "Detonate";
+            detonateSkillDef.baseMaxStock = 1;
+            detonateSkillDef.baseRechargeInterval = 0f;
+            detonateSkillDef.beginSkillCooldownOnSkillEnd = true;
+            detonateSkillDef.canceledFromSprinting = false;
+            detonateSkillDef.fullRestockOnAssign = false;
+            detonateSkillDef.interruptPriority = InterruptPriority.Any;
+            detonateSkillDef.isCombatSkill = true;
+            detonateSkillDef.mustKeyPress = true;
+            detonateSkillDef.cancelSprintingOnActivation = false;
+            detonateSkillDef.rechargeStock = 0;
+            detonateSkillDef.requiredStock = 0;
+            detonateSkillDef.stockToConsume = 0;
+            detonateSkillDef.icon = Assets.icon2AltD;
+            detonateSkillDef.skillDescriptionToken = "TRACER_DETONATE_DESCRIPTION";
+            detonateSkillDef.skillName = "TRACER_DETONATE";
+            detonateSkillDef.skillNameToken = "TRACER_DETONATE";
+            ContentAddition.AddSkillDef(detonateSkillDef);
         }
 
         private void UtilitySetup()

@@ -1,0 +1,64 @@
+using RoR2.Projectile;
+using UnityEngine;
+
+namespace Tracer
+{
+    /// <summary>
+    /// Sits on Tracer's body and holds her thrown ticking bomb. Once ticking, the bomb's damage
+    /// rises by 200% of its thrown damage each second, until Detonate explodes it.
+    /// </summary>
+    public class TickingBombController : MonoBehaviour
+    {
+        /// <summary>The thrown bomb, handed over when it starts; null once it is gone.</summary>
+        public GameObject prefab;
+
+        private bool ticking;
+        private float stopwatch;
+        private float thrownDamage;
+
+        /// <summary>What the bomb is stuck to, or null while it flies or after it is gone.</summary>
+        public GameObject victim
+        {
+            get
+            {
+                ProjectileStickOnImpact stick = prefab ? prefab.GetComponent<ProjectileStickOnImpact>() : null;
+                return stick ? stick.victim : null;
+            }
+        }
+
+        public void StartTicking()
+        {
+            ticking = true;
+            stopwatch = 0;
+            thrownDamage = prefab.GetComponent<ProjectileDamage>().damage;
+        }
+
+        private void FixedUpdate()
+        {
+            if (!ticking) return;
+            if (!prefab)
+            {
+                ticking = false;
+                return;
+            }
+            stopwatch += Time.fixedDeltaTime;
+            if (stopwatch >= 1f)
+            {
+                stopwatch -= 1f;
+                prefab.GetComponent<ProjectileDamage>().damage += 2f * thrownDamage;
+            }
+        }
+
+        /// <summary>
+        /// Adds the bonus, in multiples of the thrown damage, explodes the bomb and forgets it.
+        /// </summary>
+        public void Detonate(int bonus)
+        {
+            if (!prefab) return;
+            prefab.GetComponent<ProjectileDamage>().damage += bonus * thrownDamage;
+            prefab.GetComponent<ProjectileImpactExplosion>().Detonate();
+            prefab = null;
+            ticking = false;
+        }
+    }
+}
