@@ -94,7 +94,7 @@ namespace RoR2
             {
                 var machine = body.AddComponent<EntityStateMachine>();
                 machine.customName = name;
-                machine.initialStateType = machine.mainStateType = new SerializableEntityStateType(main);
+                machine.mainStateType = new SerializableEntityStateType(main);
                 machines.Add(machine);
             }
             body.AddComponent<NetworkStateMachine>().stateMachines = machines.ToArray();

@@ -331,7 +331,7 @@ namespace RoR2
         public float pitchRangeMax, pitchRangeMin, yawRangeMin, yawRangeMax, pitchGiveupRange, yawGiveupRange, giveupDuration;
     }
 
-    /// <summary>The local player's camera; it follows its target's position.</summary>
+    /// <summary>The local player's camera; outside cutscenes it stays behind and above its target.</summary>
     public class CameraRigController : MonoBehaviour
     {
         public static readonly List<CameraRigController> instancesList = new List<CameraRigController>();
@@ -339,6 +339,11 @@ namespace RoR2
         public bool isCutscene;
 
         void Awake() => instancesList.Add(this);
+
+        void Update()
+        {
+            if (target && !isCutscene) transform.position = target.transform.position + new Vector3(0, 2, -6);
+        }
         void OnDisable() => instancesList.Remove(this);
     }
 

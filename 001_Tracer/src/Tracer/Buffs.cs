@@ -116,9 +116,8 @@ namespace Tracer
 
         public void Reset()
         {
-            // Assumes camera was found; on a non-authority copy it stays null and this line
-            // throws.
-            camera.isCutscene = false;
+            // A body that never found a camera, such as a doppelganger, has none to release.
+            if (camera) camera.isCutscene = false;
             directions.Clear();
             positions.Clear();
             camPositions.Clear();
