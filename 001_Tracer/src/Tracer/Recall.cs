@@ -34,7 +34,7 @@ namespace Tracer
             {
                 rewound++;
                 transform.position = recall.positions[count - rewound];
-                characterDirection.forward = recall.directions[count - rewound];
+                characterDirection.forward = recall.directions[recall.directions.Count - rewound];
                 int cam = recall.camPositions.Count - rewound;
                 if (recall.camera && cam >= 0)
                 {
