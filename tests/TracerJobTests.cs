@@ -240,6 +240,8 @@ public class TracerJobTests : IDisposable
         recall.track = true;
         Host.Step(tracer, 150);
         Assert.Equal(0.45f, material.GetFloat("_ExternalAlpha"), 3);
+        Assert.False(ghost);
+        Assert.False(material);
 
         Tracer.Tracer.potatoMode.Value = true;
         Tracer.Tracer.performanceMode.Value = true;
@@ -283,6 +285,10 @@ public class TracerJobTests : IDisposable
         Assert.DoesNotContain(character, RoR2.Achievements.BaseAchievement.granted);
         Host.StartStage(1, SceneType.Stage);
         Assert.Contains(character, RoR2.Achievements.BaseAchievement.granted);
+        achievements.ForEach(a => a.OnUninstall());
+        RoR2.Achievements.BaseAchievement.granted.Clear();
+        Host.StartStage(1, SceneType.Stage);
+        Assert.Empty(RoR2.Achievements.BaseAchievement.granted);
         var tracer = BodyCatalog.FindBodyIndex("TracerBody");
         Assert.NotEqual(BodyIndex.None, tracer);
         Assert.All(achievements.Where(a => a.unlockableIdentifier != character), a => Assert.Equal(tracer, a.LookUpRequiredBodyIndex()));

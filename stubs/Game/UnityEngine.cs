@@ -138,6 +138,7 @@ namespace UnityEngine
         internal void RemoveComponent(Component c)
         {
             if (c is MonoBehaviour b && live && b.enabled && b.awoken) b.Send("OnDisable");
+            if (c is MonoBehaviour m && m.awoken) m.Send("OnDestroy");
             components.Remove(c);
             c.destroyed = true;
         }
@@ -167,6 +168,7 @@ namespace UnityEngine
         {
             if (live)
                 foreach (var b in GetComponentsInChildren<MonoBehaviour>(true).Where(b => b.enabled && b.awoken)) b.Send("OnDisable");
+            foreach (var b in GetComponentsInChildren<MonoBehaviour>(true).Where(b => b.awoken)) b.Send("OnDestroy");
             transform.SetParent(null);
             foreach (var go in Tree().ToArray())
             {

@@ -66,8 +66,7 @@ namespace Tracer
             public override void OnInstall()
             {
                 base.OnInstall();
-                // This subscription is never removed in OnUninstall, so the handler keeps firing
-                // after the achievement is uninstalled.
+                // OnUninstall removes this subscription again.
                 Stage.onStageStartGlobal += Stage_onStageStartGlobal;
             }
 
@@ -93,6 +92,7 @@ namespace Tracer
 
             public override void OnUninstall()
             {
+                Stage.onStageStartGlobal -= Stage_onStageStartGlobal;
                 base.OnUninstall();
             }
         }

@@ -68,6 +68,11 @@ namespace Tracer
                 materialInstance.SetFloat("_ExternalAlpha", curve.Evaluate(stopwatch / duration));
             }
         }
+
+        private void OnDestroy()
+        {
+            Destroy(materialInstance);
+        }
     }
 
     internal class RecallBehaviour : MonoBehaviour

@@ -97,7 +97,7 @@ namespace Tracer
                 vector.y *= 0.5f;
                 base.characterMotor.ApplyForce(vector, true, false);
             }
-            bool flag = Tracer.minePrefab.GetComponent<ProjectileStickOnImpact>();
+            bool flag = Tracer.minePrefabAlt.GetComponent<ProjectileStickOnImpact>();
             if (!flag)
             {
                 AkSoundEngine.PostEvent(Sounds.BombAttach, base.characterBody.gameObject);
