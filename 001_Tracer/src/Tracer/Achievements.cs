@@ -47,7 +47,6 @@ namespace Tracer
             // Resolved lazily on each call, so the text follows the current language rather than
             // the one loaded at startup.
             string getDescString() { return Language.GetStringFormatted("UNLOCKED_FORMAT", Language.GetString(langName), Language.GetString(langDesc)); }
-            Type AchievementType = typeof(T);
             // This ID must match the second argument of each RegisterAchievement attribute below,
             // e.g. "CHARACTER" gives ACHIEVEMENT_TRACER_CHARACTER_UNLOCKABLE_ID.
             unlockable.cachedName = token + AchievementIdentifier + "_UNLOCKABLE_ID";

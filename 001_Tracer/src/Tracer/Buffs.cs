@@ -293,7 +293,7 @@ namespace Tracer
             float percentCharge = 100 * charge;
             // Each cue plays once, inside a narrow two-percent window; with a very short charge,
             // one frame can skip past the window and the cue is lost.
-            if (!playR1 && percentCharge > 32 & percentCharge < 34)
+            if (!playR1 && percentCharge > 32 && percentCharge < 34)
             {
                 playR1 = true;
                 AkSoundEngine.PostEvent(Sounds.blinkR1, base.characterBody.gameObject);

@@ -60,8 +60,7 @@ namespace Tracer
             }
             // A Component converts to bool by Unity's null check, so the attach cue plays only
             // when minePrefab has no ProjectileStickOnImpact.
-            bool flag = Tracer.minePrefab.GetComponent<ProjectileStickOnImpact>();
-            if (!flag)
+            if (!Tracer.minePrefab.GetComponent<ProjectileStickOnImpact>())
             {
                 AkSoundEngine.PostEvent(Sounds.BombAttach, base.characterBody.gameObject);
             }

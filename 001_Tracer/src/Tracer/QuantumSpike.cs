@@ -97,8 +97,7 @@ namespace Tracer
                 vector.y *= 0.5f;
                 base.characterMotor.ApplyForce(vector, true, false);
             }
-            bool flag = Tracer.minePrefabAlt.GetComponent<ProjectileStickOnImpact>();
-            if (!flag)
+            if (!Tracer.minePrefabAlt.GetComponent<ProjectileStickOnImpact>())
             {
                 AkSoundEngine.PostEvent(Sounds.BombAttach, base.characterBody.gameObject);
             }

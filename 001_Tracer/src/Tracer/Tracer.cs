@@ -475,7 +475,6 @@ namespace Tracer
             GameObject modelObject = characterPrefab.GetComponentInChildren<ModelLocator>().modelTransform.gameObject;
             CharacterModel component = modelObject.GetComponent<CharacterModel>();
             ModelSkinController skinController = modelObject.AddComponent<ModelSkinController>();
-            ChildLocator component2 = modelObject.GetComponent<ChildLocator>();
 
             SkinnedMeshRenderer mainSkinnedMeshRenderer = Reflection.GetFieldValue<SkinnedMeshRenderer>(component, "mainSkinnedMeshRenderer");
 
@@ -1215,9 +1214,7 @@ namespace Tracer
             skinController.skins = new[] { defaultSkin, unlockableSkin, punkSkin , slipstreamSkin, willOWispSkin };
 
             //set this stuff
-            TeamComponent teamComponent = null;
-            if (characterPrefab.GetComponent<TeamComponent>() != null) teamComponent = characterPrefab.GetComponent<TeamComponent>();
-            else teamComponent = characterPrefab.GetComponent<TeamComponent>();
+            TeamComponent teamComponent = characterPrefab.GetComponent<TeamComponent>();
             teamComponent.hideAllyCardDisplay = false;
             // The team is left as None on the prefab.
             teamComponent.teamIndex = TeamIndex.None;
@@ -1361,7 +1358,7 @@ namespace Tracer
 
 
             //entity state machine component
-            var mainEntityStateMachine = ((Component)characterBody).GetComponent<EntityStateMachine>();
+            var mainEntityStateMachine = characterBody.GetComponent<EntityStateMachine>();
             // TracerMain replaces Commando's main state on the body machine.
             mainEntityStateMachine.mainStateType = new SerializableEntityStateType(typeof(TracerMain));
 
@@ -1372,7 +1369,7 @@ namespace Tracer
             mainStateMachine.mainStateType = new SerializableEntityStateType(typeof(EntityStates.Idle));
 
             //network state machine component
-            var networkStateMachine = ((Component)characterBody).GetComponent<NetworkStateMachine>();
+            var networkStateMachine = characterBody.GetComponent<NetworkStateMachine>();
             // The new machine is appended to the NetworkStateMachine so its state changes are
             // synced between players. If it is left out, they would stay local.
             var stateMachines = networkStateMachine.stateMachines.ToList();
