@@ -108,7 +108,7 @@ public class TracerJobTests : IDisposable
         Assert.StartsWith("TracerMinePrefabAlt(", bomb.name);
         float thrown = bomb.GetComponent<ProjectileDamage>().damage;
         Assert.Equal(2 * tracer.damage, thrown);
-        Assert.Same(bomb, tracer.GetComponent<TickingBombController>().prefab);
+        Assert.Same(bomb, tracer.GetComponent<TickingBombController>().bomb);
 
         Host.Step(tracer, 1);
         Assert.Same(enemy.gameObject, tracer.GetComponent<TickingBombController>().victim);

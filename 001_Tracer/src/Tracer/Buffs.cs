@@ -20,8 +20,8 @@ namespace Tracer
                 if (tickingBomb)
                 {
                     // The ticking bomb on the projectile's owner is handed this projectile as its
-                    // prefab before ticking starts.
-                    tickingBomb.prefab = gameObject;
+                    // bomb before ticking starts.
+                    tickingBomb.bomb = gameObject;
                     tickingBomb.StartTicking();
                 }
             }

@@ -19,12 +19,12 @@ namespace Tracer
             TickingBombController tickingBombController = base.gameObject.GetComponent<TickingBombController>();
             if (tickingBombController)
             {
-                if (tickingBombController.prefab)
+                if (tickingBombController.bomb)
                 {
                     // The bomb detonates with three times this item count. For example, 2 items
                     // gives 6, and no items gives 0.
                     int itemCount = base.characterBody.inventory.GetItemCount(ItemCatalog.FindItemIndex("SecondarySkillMagazine"));
-                    ProjectileImpactExplosion component = tickingBombController.prefab.GetComponent<ProjectileImpactExplosion>();
+                    ProjectileImpactExplosion component = tickingBombController.bomb.GetComponent<ProjectileImpactExplosion>();
                     if (component)
                     {
                         tickingBombController.Detonate(itemCount * 3);

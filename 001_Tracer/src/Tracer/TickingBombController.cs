@@ -10,7 +10,7 @@ namespace Tracer
     public class TickingBombController : MonoBehaviour
     {
         /// <summary>The thrown bomb, handed over when it starts; null once it is gone.</summary>
-        public GameObject prefab;
+        public GameObject bomb;
 
         private bool ticking;
         private float stopwatch;
@@ -21,7 +21,7 @@ namespace Tracer
         {
             get
             {
-                ProjectileStickOnImpact stick = prefab ? prefab.GetComponent<ProjectileStickOnImpact>() : null;
+                ProjectileStickOnImpact stick = bomb ? bomb.GetComponent<ProjectileStickOnImpact>() : null;
                 return stick ? stick.victim : null;
             }
         }
@@ -30,13 +30,13 @@ namespace Tracer
         {
             ticking = true;
             stopwatch = 0;
-            thrownDamage = prefab.GetComponent<ProjectileDamage>().damage;
+            thrownDamage = bomb.GetComponent<ProjectileDamage>().damage;
         }
 
         private void FixedUpdate()
         {
             if (!ticking) return;
-            if (!prefab)
+            if (!bomb)
             {
                 ticking = false;
                 return;
@@ -45,7 +45,7 @@ namespace Tracer
             if (stopwatch >= 1f)
             {
                 stopwatch -= 1f;
-                prefab.GetComponent<ProjectileDamage>().damage += 2f * thrownDamage;
+                bomb.GetComponent<ProjectileDamage>().damage += 2f * thrownDamage;
             }
         }
 
@@ -54,10 +54,10 @@ namespace Tracer
         /// </summary>
         public void Detonate(int bonus)
         {
-            if (!prefab) return;
-            prefab.GetComponent<ProjectileDamage>().damage += bonus * thrownDamage;
-            prefab.GetComponent<ProjectileImpactExplosion>().Detonate();
-            prefab = null;
+            if (!bomb) return;
+            bomb.GetComponent<ProjectileDamage>().damage += bonus * thrownDamage;
+            bomb.GetComponent<ProjectileImpactExplosion>().Detonate();
+            bomb = null;
             ticking = false;
         }
     }

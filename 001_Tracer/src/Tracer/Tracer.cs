@@ -116,7 +116,7 @@ namespace Tracer
                                 {
                                     // The controller is handed this spawned bomb instance, not the
                                     // registered prefab, before ticking starts.
-                                    component.prefab = self.gameObject;
+                                    component.bomb = self.gameObject;
                                     component.StartTicking();
                                 }
                             }
@@ -829,7 +829,7 @@ namespace Tracer
             }
             graffitiSkinDefInfo.RendererInfos = unlockRendererInfos;
 
-            var unlockableSkin = LoadoutAPI.CreateNewSkinDef(graffitiSkinDefInfo);
+            var graffitiSkin = LoadoutAPI.CreateNewSkinDef(graffitiSkinDefInfo);
 
             // The punk skin hides Decals, Glasses, Eyes and EyeLashes. Only the body, hair and
             // guns get new meshes.
@@ -1211,7 +1211,7 @@ namespace Tracer
             var willOWispSkin = LoadoutAPI.CreateNewSkinDef(willOWispSkinDefInfo);
 
             //skin controller finish
-            skinController.skins = new[] { defaultSkin, unlockableSkin, punkSkin , slipstreamSkin, willOWispSkin };
+            skinController.skins = new[] { defaultSkin, graffitiSkin, punkSkin , slipstreamSkin, willOWispSkin };
 
             //set this stuff
             TeamComponent teamComponent = characterPrefab.GetComponent<TeamComponent>();
@@ -1363,17 +1363,17 @@ namespace Tracer
             mainEntityStateMachine.mainStateType = new SerializableEntityStateType(typeof(TracerMain));
 
             //detonate state machine component
-            var mainStateMachine = characterPrefab.AddComponent<EntityStateMachine>();
-            mainStateMachine.customName = "Detonate";
-            mainStateMachine.initialStateType = new SerializableEntityStateType(typeof(EntityStates.Idle));
-            mainStateMachine.mainStateType = new SerializableEntityStateType(typeof(EntityStates.Idle));
+            var detonateStateMachine = characterPrefab.AddComponent<EntityStateMachine>();
+            detonateStateMachine.customName = "Detonate";
+            detonateStateMachine.initialStateType = new SerializableEntityStateType(typeof(EntityStates.Idle));
+            detonateStateMachine.mainStateType = new SerializableEntityStateType(typeof(EntityStates.Idle));
 
             //network state machine component
             var networkStateMachine = characterBody.GetComponent<NetworkStateMachine>();
             // The new machine is appended to the NetworkStateMachine so its state changes are
             // synced between players. If it is left out, they would stay local.
             var stateMachines = networkStateMachine.stateMachines.ToList();
-            stateMachines.Add(mainStateMachine);
+            stateMachines.Add(detonateStateMachine);
             networkStateMachine.stateMachines = stateMachines.ToArray();
         }
 
