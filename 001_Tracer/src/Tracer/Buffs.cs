@@ -168,9 +168,9 @@ namespace Tracer
                 if (health)
                 {
                     healthStopwatch += Time.fixedDeltaTime;
-                    // Every 3 seconds the current health becomes the value a rewind returns to,
+                    // Every maxTime seconds the current health becomes the value a rewind returns to,
                     // matching the 3-second recording window.
-                    if (health && healthStopwatch >= 3)
+                    if (health && healthStopwatch >= maxTime)
                     {
                         healthStopwatch = 0;
                         lastRecordedHealth = health.health;
